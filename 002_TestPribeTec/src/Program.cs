@@ -1,0 +1,410 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Media.Imaging;
+using Microsoft.Win32;
+using Newtonsoft.Json;
+using ScreenTaker;
+using HttpAndFileHandler;
+using HttpAndFileHandler.Properties;
+using TestPribeTec.JsonEntity;
+using TestPribeTec.Properties;
+using TestPribeTec.Resources.Localization;
+using TestPribeTec.Settings;
+using TestPribeTec.WPFUserControl;
+using WinApiFunctions;
+using Clipboard = System.Windows.Clipboard;
+using Tray = System.Windows.Forms.NotifyIcon;
+using TrayContextMenu = System.Windows.Forms.ContextMenu;
+using Window = System.Windows.Window;
+using Timer = System.Timers.Timer;
+
+namespace TestPribeTec
+{
+    class Program
+    {
+        private const int WH_KEYBOARD_LL = 13;
+        private const int WM_KEYDOWN = 0x0100;
+        private const int WM_KEYUP = 0x0101;
+        /// <summary>
+        /// The delegate is held in a static field so it is not garbage-collected while native code
+        /// still calls it through the hook.
+        /// </summary>
+        private static WinAPI.LowLevelKeyboardProc _proc = HookCallback;
+        private static bool activeHttpDebug = true;
+        private static IntPtr _hookID = IntPtr.Zero;
+        private static Tray tray;
+        private static TrayContextMenu menu;
+        private static Screenshot screenshot;
+        private static Timer changeBackIcon = new Timer();
+        private static bool croppingWindowIsOpen = false;
+        private static bool isProcessing = false;
+        /// <summary>
+        /// Setting class, deserializuje se z .conf souboru tady
+        /// </summary>
+        private static Setting setting;
+        private static Window window;
+        private static Window firstMonitorWindow;
+        private static Window secondMonitorWindow;
+        private static List<BitmapSource> srcBitmap;
+
+        [STAThread]
+        public static void Main()
+        {
+            // PRVNI SPOUSTENI (pokud user nema "Documents/PribeTec.cz/settings.conf")
+            // vytvor slozku PribeTec.cz v "Personal path" a vytvor settings.conf FILE..
+            CheckDocumentsForConfigFile();
+            // pridat do statupu..
+            AddApplicationToStartup();
+            // CheckNumberOfSettings must run before ReadSettingsFromConfig, which throws when a
+            // key is missing.
+            setting = new Setting();
+            // zkontrolovat, zda neni chyba v nastaveni..
+            setting.CheckNumberOfSettings();
+            setting = Setting.ReadSettingsFromConfig();
+            screenshot = new Screenshot();
+            tray = new Tray();
+            menu = new TrayContextMenu();
+
+            tray.Icon = Properties.Resources.icon;
+            tray.Visible = true;
+            tray.BalloonTipTitle = Strings.StartupBaloonTitle;
+            tray.BalloonTipIcon = System.Windows.Forms.ToolTipIcon.Info;
+            tray.BalloonTipText = Strings.ApplicationStartHelp;
+            tray.ShowBalloonTip(5000);
+            menu.MenuItems.Add(Strings.TraySettings, OnSettings);
+            menu.MenuItems.Add(Strings.TrayHelp, OnHelp);
+            menu.MenuItems.Add("-");
+            menu.MenuItems.Add(Strings.TrayExit, OnExit);
+            tray.ContextMenu = menu;
+
+            _hookID = SetHook(_proc);
+
+            // The message loop must run on this STA thread for the low-level hook to be called.
+            // The hook is removed only after the loop ends.
+            System.Windows.Forms.Application.Run();
+            WinAPI.UnhookWindowsHookEx(_hookID);
+        }
+
+        private static void OnSettings(object sender, EventArgs eventArgs) {
+            var settingsWindow = new Window {
+                Content = new SettingsWindow(setting),
+                Title = Strings.SettingsWpfTitle,
+                SizeToContent = SizeToContent.WidthAndHeight,
+                WindowStyle = WindowStyle.ToolWindow
+            };
+            settingsWindow.Focus();
+            settingsWindow.ShowDialog();
+        }
+
+        private static void OnHelp(object sender, EventArgs eventArgs) {
+            tray.BalloonTipText = Strings.ApplicationStartHelp;
+            tray.BalloonTipTitle = Strings.StartupBaloonTitle;
+            tray.ShowBalloonTip(5000);
+        }
+
+        private static void OnExit(object sender, EventArgs eventArgs) {
+            tray.Dispose();
+            System.Environment.Exit(0);
+        }
+
+        #region cross-cutting concerns (close tray bug, hook algorithm)
+        
+        /// <summary>
+        /// Nastaveni hooku..
+        /// </summary>
+        private static IntPtr SetHook(WinAPI.LowLevelKeyboardProc proc)
+        {
+            using (Process curProcess = Process.GetCurrentProcess())
+            using (ProcessModule curModule = curProcess.MainModule)
+            {
+                return WinAPI.SetWindowsHookEx(WH_KEYBOARD_LL, proc,
+                             WinAPI.GetModuleHandle(curModule.ModuleName), 0);
+            }
+        }
+
+        /// <summary>
+        /// Vlastni implementce zachytavani stisknute klavesy a nasledujici akce..
+        /// </summary>
+        private static IntPtr HookCallback(int nCode, IntPtr wParam, IntPtr lParam)
+        {
+            // Negative nCode values must be passed straight to CallNextHookEx. Only key-down
+            // messages trigger actions.
+            if (nCode >= 0 && wParam == (IntPtr)WM_KEYDOWN)
+            {
+                // The first field of the KBDLLHOOKSTRUCT that lParam points to is the virtual-key
+                // code.
+                int vkCode = Marshal.ReadInt32(lParam);
+
+                // CTRL + PrintScreen
+                if (vkCode == 0x2C && System.Windows.Forms.Keys.Control == System.Windows.Forms.Control.ModifierKeys)
+                {
+                    // Returning nonzero swallows the key press instead of passing it to the next
+                    // hook.
+                    if (isProcessing) { return (IntPtr)1; } // "fejk" pro odchyceni aby nedochazelo k chybe..
+                    // dalsi klavesy jsou neaktivni, dokud se neukonci tato akce..
+                    isProcessing = true;
+
+                    // pokud je zapnuta default crop policy, tak se po odchyceni
+                    // nevykresluje okno, ale je prnt scr fullscreenu
+                    // jinak se otevře okno a po výběru místa uživatelem se výřez nahraje a odkaz nasetuje do schránky
+                    if (setting.SetDefaultCrop) {
+                        MakeFulscreenShotAndGetImageLink();
+                    } else {
+                        // po stisknutí ESC se crop okna zavřou..
+                        croppingWindowIsOpen = true;
+                        OpenCroppingWindow();
+                    }
+                    // The flag is cleared as soon as the window opens or the upload starts, not
+                    // when the upload finishes. It guards only against re-entry during this call.
+                    isProcessing = false;
+
+                    // necht se stisk "nestane"..
+                    return (IntPtr)1;
+
+                } else if (vkCode == 0x1B && croppingWindowIsOpen)
+                { CloseAllCroppingWindows(); } 
+                else if (vkCode == 0x2C && isProcessing)
+                { return (IntPtr)1; } 
+
+                // This runs for every key-down that reaches this point, including Escape, and
+                // trims the working set and forces a collection.
+                MinimizeFootprint();
+                GC.Collect();
+            }
+            // Keys that are not consumed are passed on so other hooks and applications still
+            // receive them.
+            return WinAPI.CallNextHookEx(_hookID, nCode, wParam, lParam);
+        }
+        
+        private static void MinimizeFootprint() {
+            WinAPI.EmptyWorkingSet(Process.GetCurrentProcess().Handle);
+        }
+        #endregion
+
+        #region GetImageLink & CroppingWindow
+       
+        /// <summary>
+        /// Funkce pro otevření cropping okna..
+        /// </summary>
+        public static void OpenCroppingWindow() {
+            // vytvoření BitmapSource a jeho nastavení do Cropperu..
+            srcBitmap = new List<BitmapSource>();
+
+            var screenShotBitmap = Screenshot.TakeScreenshot();
+            foreach (Bitmap bitmap in screenShotBitmap) {
+                srcBitmap.Add(Screenshot.BitmapToBitmapSource(bitmap));
+            }
+            // Only one or two monitors are handled. A third monitor's bitmap gets no window.
+            // Window i is placed at Screen.AllScreens[i], which assumes TakeScreenshot returns
+            // bitmaps in the same order.
+            if (srcBitmap.Count == 2) {
+                firstMonitorWindow = new Window {
+                    Content = new CropWindow(srcBitmap[0]),
+                    SizeToContent = SizeToContent.WidthAndHeight,
+                    WindowStyle = WindowStyle.None,
+                    AllowsTransparency = true
+                };
+                var firstScreen = System.Windows.Forms.Screen.AllScreens[0];
+                var firstBounds = firstScreen.Bounds;
+                // Bounds are in device pixels but are assigned as WPF units. The windows line up
+                // with the screens only at 96 DPI.
+                firstMonitorWindow.Top = firstBounds.Top;
+                firstMonitorWindow.Left = firstBounds.Left;
+                firstMonitorWindow.Width = firstScreen.Bounds.Width;
+                firstMonitorWindow.Height = firstScreen.Bounds.Height;
+                firstMonitorWindow.Topmost = true;
+                firstMonitorWindow.Focus();
+                firstMonitorWindow.Show();
+            
+            
+                secondMonitorWindow = new Window {
+                    Content = new CropWindow(srcBitmap[1]),
+                    SizeToContent = SizeToContent.WidthAndHeight,
+                    WindowStyle = WindowStyle.None,
+                    AllowsTransparency = true
+                };
+                var secondScreen = System.Windows.Forms.Screen.AllScreens[1];
+                var secondBounds = secondScreen.Bounds;
+                secondMonitorWindow.Top = secondBounds.Top;
+                secondMonitorWindow.Left = secondBounds.Left;
+                secondMonitorWindow.Width = secondScreen.Bounds.Width;
+                secondMonitorWindow.Height = secondScreen.Bounds.Height;
+                secondMonitorWindow.Topmost = true;
+                secondMonitorWindow.Focus();
+                secondMonitorWindow.Show();
+
+            } else {
+                firstMonitorWindow = new Window {
+                    Content = new CropWindow(srcBitmap[0]),
+                    SizeToContent = SizeToContent.WidthAndHeight,
+                    WindowStyle = WindowStyle.None,
+                    AllowsTransparency = true
+                };
+                var firstScreen = System.Windows.Forms.Screen.AllScreens[0];
+                var firstBounds = firstScreen.Bounds;
+                firstMonitorWindow.Top = firstBounds.Top;
+                firstMonitorWindow.Left = firstBounds.Left;
+                firstMonitorWindow.Width = firstScreen.Bounds.Width;
+                firstMonitorWindow.Height = firstScreen.Bounds.Height;
+                firstMonitorWindow.Topmost = true;
+                firstMonitorWindow.Focus();
+                firstMonitorWindow.Show();
+            }
+        }
+
+        /// <summary>
+        /// utility metoda, která řídí akce po nastavení odkazu do schránky..
+        /// </summary>
+        /// <param name="link"></param>
+        private static void SetClipboardResult(string link)
+        {
+            Clipboard.SetText(link);
+
+            // v system tray..
+            tray.Icon = HttpAndFileHandler.Properties.Resources.check_mark_progress_101;
+            tray.BalloonTipText = Strings.TraySuccessUpload;
+            tray.BalloonTipTitle = Strings.TraySuccessUploadTitle;
+            tray.ShowBalloonTip(3000);
+            
+            // pokud ma user "nastaveno", tak se otevre prohl s obrazkem
+            if (setting.OpenInBrowser) { 
+                // Process.Start on a URL opens it in the default browser.
+                Process.Start(link); 
+            }
+
+            // v jakékoliv situaci by se měl automaticky změnit icon na úvodní icon po určité době..
+            changeBackIcon.Interval = 3000;
+            changeBackIcon.Enabled = true;
+            // A new handler is added on every upload, so handlers accumulate on the shared timer.
+            // Each handler restores the default icon and stops the timer.
+            changeBackIcon.Elapsed += (s, args) => {
+                if (tray.Icon != global::TestPribeTec.Properties.Resources.icon) {
+                    tray.Icon = global::TestPribeTec.Properties.Resources.icon;
+                    changeBackIcon.Enabled = false;
+                }
+            };
+        }
+
+        /// <summary>
+        /// Closed windows stay referenced. Calling Close again on an already closed Window throws,
+        /// which can happen after Escape is followed by another close.
+        /// </summary>
+        public static void CloseAllCroppingWindows() {
+            if (secondMonitorWindow != null) {
+                secondMonitorWindow.Close();
+            }
+            if (firstMonitorWindow != null) {
+                firstMonitorWindow.Close();
+            }
+        }
+
+        /// <summary>
+        /// Only when http request success => write success to tray
+        /// </summary>
+        /// <param name="screen"></param>
+        public static async Task<string> GetImageLink(System.Drawing.Image screen)
+        {
+            CloseAllCroppingWindows();
+            if (activeHttpDebug) {
+                var manipulation = new HttpManipulation();
+                // vrací odpověď serveru (JSON)..
+                string status = await manipulation.CreatePostRequest(screen, tray);
+                // zpracuj odpověď serveru (JSON)..
+                string json = status;
+                // The response is deserialized without checking State or for a null response, so
+                // an error reply produces a link that is not valid.
+                JsonResponse response = JsonConvert.DeserializeObject<JsonResponse>(json);
+                string link = response.Link;
+                string responseUrl = @"https://screenshots.example/" + link;
+                SetClipboardResult(responseUrl);
+                return responseUrl;
+            }
+            return "HTTP not activated";
+        }
+
+        /// <summary>
+        /// Thats it!
+        /// </summary>
+        private static void MakeFulscreenShotAndGetImageLink() {
+            List<Bitmap> screen = Screenshot.TakeScreenshot();
+            if (screen.Count == 2) {
+                // udělat si new Bitmap, který bude mít velikost screen[0].Width + screen[1].Width, Math.Max(screen[0].Height, screen[1].Height);
+                Bitmap newBitmap = new Bitmap(screen[0].Width + screen[1].Width, Math.Max(screen[0].Height, screen[1].Height));
+                using (Graphics g = Graphics.FromImage(newBitmap))
+                {
+                    g.DrawImage(screen[0], 0, 0);
+                    g.DrawImage(screen[1], screen[0].Width, 0);
+                }
+                // The Task is not awaited. The upload continues after this returns, and its
+                // exceptions are not observed here.
+                GetImageLink(newBitmap);
+            } else {
+                GetImageLink(screen[0]);
+            }
+            
+        }
+        #endregion
+
+        #region startup utils
+
+        /// <summary>
+        /// Přidá Crtl-V.cz do Windows Startup.
+        /// </summary>
+        public static void AddApplicationToStartup()
+        {
+            try {
+                // kluc v registry, který není závislý na právech admina..
+                using (RegistryKey key = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true)) {
+                    // The path is quoted so that a path containing spaces survives as one command.
+                    // HKCU\...\Run does not need admin rights.
+                    key.SetValue("PribeTec.cz", "\"" + System.Windows.Forms.Application.ExecutablePath + "\"");
+                }
+            }
+            catch (Exception e) {
+                MessageBox.Show(e.Message);
+            }
+        }
+
+        /// <summary>
+        /// pokud složka Documents/PribeTec.cz neexistuje, vytvořit jí.
+        /// pokud soubor settings.conf ve složce neexistuje, vytvořit jej s defaultním nastavením.
+        /// </summary>
+        private static void CheckDocumentsForConfigFile() {
+            string personalFolder = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+            string directoryPath = personalFolder + "\\PribeTec.cz";
+            string filePath = personalFolder + "\\PribeTec.cz\\settings.conf";
+            if (!Directory.Exists(directoryPath)) {
+                try { 
+                    Directory.CreateDirectory(directoryPath);
+                    // This runs only when the folder is new. If the folder exists but the file
+                    // does not, the else branch copies it.
+                    File.Copy("Settings/default_settings.conf", filePath);
+                }
+                catch (Exception e) {
+                    MessageBox.Show("[!] CheckDocumentsForConfigFile exception"
+                        + Environment.NewLine + e.Message
+                        + Environment.NewLine + e.Data);
+                }
+            } else {
+                // sloka existuje, ale soubor neexistuje..
+                if (!File.Exists(filePath)) {
+                    try {
+                        File.Copy("Settings/default_settings.conf", filePath);
+                    }
+                    catch (Exception e) {
+                        MessageBox.Show("[!] CheckDocumentsForConfigFile exception"
+                            + Environment.NewLine + e.Message
+                            + Environment.NewLine + e.Data);
+                    }
+                }
+            }
+        }
+        #endregion
+    }
+}
