@@ -1,6 +1,7 @@
 namespace HttpAndFileHandler
 {
     using System;
+    using System.Configuration;
     using System.Net;
     using System.Text;
     using System.Drawing;
@@ -17,7 +18,7 @@ namespace HttpAndFileHandler
             NotifyIcon tray)
         {
             WebClient wc = new WebClient();
-            Uri uri = new Uri("https://imagehost.example/upload.php");
+            Uri uri = new Uri(ConfigurationManager.AppSettings["UploadUrl"]);
             wc.Headers.Add("User-Agent", "PribeTec Desktop App v.1.0.0.8");
 
             byte[] data = ImageToByteArray(image);

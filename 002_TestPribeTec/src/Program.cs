@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
@@ -321,7 +322,7 @@ namespace TestPribeTec
                 // an error reply produces a link that is not valid.
                 JsonResponse response = JsonConvert.DeserializeObject<JsonResponse>(json);
                 string link = response.Link;
-                string responseUrl = @"https://screenshots.example/" + link;
+                string responseUrl = ConfigurationManager.AppSettings["ScreenshotUrl"] + link;
                 SetClipboardResult(responseUrl);
                 return responseUrl;
             }

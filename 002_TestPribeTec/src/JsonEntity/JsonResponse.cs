@@ -11,7 +11,7 @@ namespace TestPribeTec.JsonEntity {
         [JsonProperty("state")]
         public int State { get; set; }
         /// <summary>
-        /// Link is a relative path that GetImageLink appends to a fixed base URL.
+        /// Link is a relative path that GetImageLink appends to the base URL of the ScreenshotUrl setting.
         /// </summary>
         [JsonProperty("link")]
         public string Link { get; set; }
