@@ -45,12 +45,12 @@ namespace TestPribeTec {
         private void mainCanvas_LeftMouseButtonUp(object sender, MouseButtonEventArgs e)
         {
             _leftMouseButtonDown = false;
-            // After the first drag, Width and Height stay set. A later plain click therefore
-            // reuses the previous selection size at the new start point.
-            if (!double.IsNaN(SelectionRectangle.Width) || !double.IsNaN(SelectionRectangle.Height)) {
+            // A plain click leaves Width and Height NaN, and a drag of less than a pixel either way
+            // selects nothing. Both are taken as a click.
+            if (SelectionRectangle.Width >= 1 && SelectionRectangle.Height >= 1) {
                 Rect croppedRectangle = new Rect(Canvas.GetLeft(SelectionRectangle), Canvas.GetTop(SelectionRectangle), SelectionRectangle.Width, SelectionRectangle.Height);
-                // The rectangle is rounded to whole pixels. A zero width or height, or a rectangle
-                // extending past the image, makes CroppedBitmap throw.
+                // The rectangle is rounded to whole pixels. A rectangle extending past the image
+                // makes CroppedBitmap throw.
                 _croppedImage = new CroppedBitmap(_image, new Int32Rect(Convert.ToInt32(croppedRectangle.X),
                                                   Convert.ToInt32(croppedRectangle.Y),
                                                   Convert.ToInt32(croppedRectangle.Width),
@@ -67,6 +67,9 @@ namespace TestPribeTec {
             // The start point is taken relative to ImageBox so that it uses the same origin as the
             // crop coordinates.
             _startingPoint = e.GetPosition(ImageBox);
+            // Each press starts a new selection, with no size until the pointer moves.
+            SelectionRectangle.Width = double.NaN;
+            SelectionRectangle.Height = double.NaN;
             Canvas.SetLeft(SelectionRectangle, _startingPoint.X);
             Canvas.SetTop(SelectionRectangle, _startingPoint.Y);
         }

@@ -62,8 +62,8 @@ namespace TestPribeTec
             CheckDocumentsForConfigFile();
             // pridat do statupu..
             AddApplicationToStartup();
-            // CheckNumberOfSettings must run before ReadSettingsFromConfig, which throws when a
-            // key is missing.
+            // CheckNumberOfSettings restores the default file when a key is missing, before
+            // ReadSettingsFromConfig reads it.
             setting = new Setting();
             // zkontrolovat, zda neni chyba v nastaveni..
             setting.CheckNumberOfSettings();
@@ -161,15 +161,14 @@ namespace TestPribeTec
                         croppingWindowIsOpen = true;
                         OpenCroppingWindow();
                     }
-                    // The flag is cleared as soon as the window opens or the upload starts, not
-                    // when the upload finishes. It guards only against re-entry during this call.
-                    isProcessing = false;
+                    // The flag stays set until Escape closes the cropping windows or GetImageLink
+                    // ends.
 
                     // necht se stisk "nestane"..
                     return (IntPtr)1;
 
                 } else if (vkCode == 0x1B && croppingWindowIsOpen)
-                { CloseAllCroppingWindows(); } 
+                { CloseAllCroppingWindows(); isProcessing = false; } 
                 else if (vkCode == 0x2C && isProcessing)
                 { return (IntPtr)1; } 
 
@@ -282,21 +281,24 @@ namespace TestPribeTec
             // v jakékoliv situaci by se měl automaticky změnit icon na úvodní icon po určité době..
             changeBackIcon.Interval = 3000;
             changeBackIcon.Enabled = true;
-            // A new handler is added on every upload, so handlers accumulate on the shared timer.
-            // Each handler restores the default icon and stops the timer.
-            changeBackIcon.Elapsed += (s, args) => {
+            // Each upload adds a handler that restores the default icon, stops the timer and
+            // removes itself.
+            System.Timers.ElapsedEventHandler changeBack = null;
+            changeBack = (s, args) => {
                 if (tray.Icon != global::TestPribeTec.Properties.Resources.icon) {
                     tray.Icon = global::TestPribeTec.Properties.Resources.icon;
                     changeBackIcon.Enabled = false;
                 }
+                changeBackIcon.Elapsed -= changeBack;
             };
+            changeBackIcon.Elapsed += changeBack;
         }
 
         /// <summary>
-        /// Closed windows stay referenced. Calling Close again on an already closed Window throws,
-        /// which can happen after Escape is followed by another close.
+        /// Closed windows stay referenced. Close on a Window that is already closed does nothing.
         /// </summary>
         public static void CloseAllCroppingWindows() {
+            croppingWindowIsOpen = false;
             if (secondMonitorWindow != null) {
                 secondMonitorWindow.Close();
             }
@@ -312,21 +314,33 @@ namespace TestPribeTec
         public static async Task<string> GetImageLink(System.Drawing.Image screen)
         {
             CloseAllCroppingWindows();
-            if (activeHttpDebug) {
-                var manipulation = new HttpManipulation();
-                // vrací odpověď serveru (JSON)..
-                string status = await manipulation.CreatePostRequest(screen, tray);
-                // zpracuj odpověď serveru (JSON)..
-                string json = status;
-                // The response is deserialized without checking State or for a null response, so
-                // an error reply produces a link that is not valid.
-                JsonResponse response = JsonConvert.DeserializeObject<JsonResponse>(json);
-                string link = response.Link;
-                string responseUrl = ConfigurationManager.AppSettings["ScreenshotUrl"] + link;
-                SetClipboardResult(responseUrl);
-                return responseUrl;
+            try {
+                if (activeHttpDebug) {
+                    var manipulation = new HttpManipulation();
+                    // vrací odpověď serveru (JSON)..
+                    string status = await manipulation.CreatePostRequest(screen, tray);
+                    // zpracuj odpověď serveru (JSON)..
+                    string json = status;
+                    // An empty body or an error reply (state 2) carries no link.
+                    JsonResponse response = JsonConvert.DeserializeObject<JsonResponse>(json);
+                    if (response == null || response.State != 1) { throw new InvalidDataException("Server response: " + json); }
+                    string link = response.Link;
+                    string responseUrl = ConfigurationManager.AppSettings["ScreenshotUrl"] + link;
+                    SetClipboardResult(responseUrl);
+                    return responseUrl;
+                }
+                return "HTTP not activated";
             }
-            return "HTTP not activated";
+            catch (Exception e) {
+                // Callers don't await this Task, so a failed upload is reported here.
+                tray.Icon = Properties.Resources.icon;
+                MessageBox.Show("[!] GetImageLink exception"
+                    + Environment.NewLine + e.Message);
+                return e.Message;
+            }
+            finally {
+                isProcessing = false;
+            }
         }
 
         /// <summary>
@@ -342,8 +356,8 @@ namespace TestPribeTec
                     g.DrawImage(screen[0], 0, 0);
                     g.DrawImage(screen[1], screen[0].Width, 0);
                 }
-                // The Task is not awaited. The upload continues after this returns, and its
-                // exceptions are not observed here.
+                // The Task is not awaited. The upload continues after this returns, and
+                // GetImageLink reports its failure itself.
                 GetImageLink(newBitmap);
             } else {
                 GetImageLink(screen[0]);
@@ -385,7 +399,7 @@ namespace TestPribeTec
                     Directory.CreateDirectory(directoryPath);
                     // This runs only when the folder is new. If the folder exists but the file
                     // does not, the else branch copies it.
-                    File.Copy("Settings/default_settings.conf", filePath);
+                    File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Settings/default_settings.conf"), filePath);
                 }
                 catch (Exception e) {
                     MessageBox.Show("[!] CheckDocumentsForConfigFile exception"
@@ -396,7 +410,7 @@ namespace TestPribeTec
                 // sloka existuje, ale soubor neexistuje..
                 if (!File.Exists(filePath)) {
                     try {
-                        File.Copy("Settings/default_settings.conf", filePath);
+                        File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Settings/default_settings.conf"), filePath);
                     }
                     catch (Exception e) {
                         MessageBox.Show("[!] CheckDocumentsForConfigFile exception"

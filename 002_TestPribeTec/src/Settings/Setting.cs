@@ -39,13 +39,13 @@ namespace TestPribeTec.Settings {
                 string documentsPath = personalFolder + "\\PribeTec.cz\\settings.conf";
 
                 // On a missing file or a bad line the exception is only shown in a message box,
-                // and execution continues with whatever was parsed so far.
+                // and execution continues with whatever was parsed so far. Keys not read stay 0.
                 using (StreamReader sr = new StreamReader(new FileStream(documentsPath, FileMode.Open, FileAccess.Read))) {
                     string line;
 
                     while ((line = sr.ReadLine()) != null) {
                         // # == komentář, jinak split podle ':' - klíč, hodnota (bool, int, string??)..
-                        if (!line.StartsWith("#")) {
+                        if (!line.StartsWith("#") && !String.IsNullOrWhiteSpace(line)) {
                             // Splits on every ':'. Only parts 0 and 1 are used, so "Key:1:x" reads
                             // as 1. A line with no ':' throws IndexOutOfRange, and a non-numeric
                             // value throws FormatException.
@@ -66,13 +66,12 @@ namespace TestPribeTec.Settings {
             // pro nastavení každé unikátní property v objektu Setting..
             foreach (PropertyInfo prop in props) {
                 // nastavit hodnotu daného prvku v objektu "Setting"..
+                int value;
+                diction.TryGetValue(prop.Name, out value);
                 settings.GetType()
                     .GetProperty(prop.Name)
-                    .SetValue(settings, Convert.ToBoolean(diction[prop.Name]));
+                    .SetValue(settings, Convert.ToBoolean(value));
             }
-            // Any property whose name is missing from the file makes diction[prop.Name] above
-            // throw KeyNotFoundException, which nothing here catches. Main calls
-            // CheckNumberOfSettings first to reduce that risk.
             return settings;
         }
 
@@ -133,15 +132,14 @@ namespace TestPribeTec.Settings {
 
                 while ((line = sr.ReadLine()) != null) {
                     // # == komentář, jinak split podle ':' - klíč, hodnota (bool, int, string??)..
-                    if (!line.StartsWith("#")) {
+                    if (!line.StartsWith("#") && !String.IsNullOrWhiteSpace(line)) {
                         string[] splittedLine = line.Split(':');
                         confLines.Add(splittedLine[0]);
                     }
                 }
             }
-            // The default file is copied from a path relative to the working directory. This
-            // assumes the process was started from the application folder.
-            if (props.Count != confLines.Count) { File.Copy("Settings/default_settings.conf", documentsPath, true); }
+            // The default file is copied from the application folder, whatever the working directory.
+            if (props.Count != confLines.Count) { File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Settings/default_settings.conf"), documentsPath, true); }
         }
     }
 }
