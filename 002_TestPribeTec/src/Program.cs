@@ -399,7 +399,7 @@ namespace TestPribeTec
                     Directory.CreateDirectory(directoryPath);
                     // This runs only when the folder is new. If the folder exists but the file
                     // does not, the else branch copies it.
-                    File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Settings/default_settings.conf"), filePath);
+                    File.Copy(Setting.DefaultSettingsPath, filePath);
                 }
                 catch (Exception e) {
                     MessageBox.Show("[!] CheckDocumentsForConfigFile exception"
@@ -410,7 +410,7 @@ namespace TestPribeTec
                 // sloka existuje, ale soubor neexistuje..
                 if (!File.Exists(filePath)) {
                     try {
-                        File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Settings/default_settings.conf"), filePath);
+                        File.Copy(Setting.DefaultSettingsPath, filePath);
                     }
                     catch (Exception e) {
                         MessageBox.Show("[!] CheckDocumentsForConfigFile exception"

@@ -13,6 +13,11 @@ namespace TestPribeTec.Settings {
     /// </summary>
     public class Setting {
         /// <summary>
+        /// the default settings file, in the application folder whatever the working directory..
+        /// </summary>
+        public static readonly string DefaultSettingsPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Settings/default_settings.conf");
+
+        /// <summary>
         /// určuje, zda se upravuje default_crop
         /// </summary>
         public bool SetDefaultCrop { get; set; }
@@ -138,8 +143,7 @@ namespace TestPribeTec.Settings {
                     }
                 }
             }
-            // The default file is copied from the application folder, whatever the working directory.
-            if (props.Count != confLines.Count) { File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Settings/default_settings.conf"), documentsPath, true); }
+            if (props.Count != confLines.Count) { File.Copy(DefaultSettingsPath, documentsPath, true); }
         }
     }
 }
