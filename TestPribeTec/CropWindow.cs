@@ -16,14 +16,14 @@ namespace TestPribeTec {
         /// The control is sized to the image in WPF units. With Stretch="None", a pointer position
         /// on ImageBox maps to an image pixel only at 96 DPI.
         /// </summary>
-        public CropWindow(BitmapSource imageBrush) {
+        public CropWindow(BitmapSource image) {
             InitializeComponent();
 
-            Width = imageBrush.Width;
-            Height = imageBrush.Height;
+            Width = image.Width;
+            Height = image.Height;
 
-            ImageBox.Source = imageBrush;
-            _image = imageBrush;
+            ImageBox.Source = image;
+            _image = image;
 
             MainCanvas.MouseMove += mainCanvas_MouseMove;
             MainCanvas.MouseLeftButtonDown += mainCanvas_LeftMouseButtonDown;

@@ -143,7 +143,7 @@ namespace TestPribeTec
                 int vkCode = Marshal.ReadInt32(lParam);
 
                 // CTRL + PrintScreen
-                if (vkCode == 0x2C && System.Windows.Forms.Keys.Control == System.Windows.Forms.Control.ModifierKeys)
+                if (vkCode == (int)System.Windows.Forms.Keys.PrintScreen && System.Windows.Forms.Keys.Control == System.Windows.Forms.Control.ModifierKeys)
                 {
                     // Returning nonzero swallows the key press instead of passing it to the next
                     // hook.
@@ -167,9 +167,9 @@ namespace TestPribeTec
                     // necht se stisk "nestane"..
                     return (IntPtr)1;
 
-                } else if (vkCode == 0x1B && croppingWindowIsOpen)
+                } else if (vkCode == (int)System.Windows.Forms.Keys.Escape && croppingWindowIsOpen)
                 { CloseAllCroppingWindows(); isProcessing = false; } 
-                else if (vkCode == 0x2C && isProcessing)
+                else if (vkCode == (int)System.Windows.Forms.Keys.PrintScreen && isProcessing)
                 { return (IntPtr)1; } 
 
                 // This runs for every key-down that reaches this point, including Escape, and
@@ -285,8 +285,8 @@ namespace TestPribeTec
             // removes itself.
             System.Timers.ElapsedEventHandler changeBack = null;
             changeBack = (s, args) => {
-                if (tray.Icon != global::TestPribeTec.Properties.Resources.icon) {
-                    tray.Icon = global::TestPribeTec.Properties.Resources.icon;
+                if (tray.Icon != Properties.Resources.icon) {
+                    tray.Icon = Properties.Resources.icon;
                     changeBackIcon.Enabled = false;
                 }
                 changeBackIcon.Elapsed -= changeBack;
@@ -318,9 +318,8 @@ namespace TestPribeTec
                 if (activeHttpDebug) {
                     var manipulation = new HttpManipulation();
                     // vrací odpověď serveru (JSON)..
-                    string status = await manipulation.CreatePostRequest(screen, tray);
+                    string json = await manipulation.CreatePostRequest(screen, tray);
                     // zpracuj odpověď serveru (JSON)..
-                    string json = status;
                     // An empty body or an error reply (state 2) carries no link.
                     JsonResponse response = JsonConvert.DeserializeObject<JsonResponse>(json);
                     if (response == null || response.State != 1) { throw new InvalidDataException("Server response: " + json); }
